@@ -1,0 +1,9 @@
+/// <summary>
+/// Three audio channel kinds: Default, Music and Ambience.
+/// </summary>
+public enum AudioChannelType
+{
+    Default,
+    Music,
+    Ambience
+}
