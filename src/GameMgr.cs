@@ -784,7 +784,7 @@ public class GameMgr : MonoBehaviour
             case Powerup.PU_TYPE.SUPERBALL:
                 foreach (var item in _ballList)
                 {
-                    if (item.Mode == Ball.B_MODE.NORMAL)
+                    if (item.Mode == Ball.B_MODE.REGULAR)
                     {
                         tempList.Add(item);
                     }
@@ -812,7 +812,7 @@ public class GameMgr : MonoBehaviour
 
                 foreach (var item in _ballList)
                 {
-                    if (item.Mode == Ball.B_MODE.NORMAL)
+                    if (item.Mode == Ball.B_MODE.REGULAR)
                     {
                         tempList.Add(item);
                     }

@@ -8,7 +8,6 @@ using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using AsynchronousFramework;
 using IIRC;
 using IIRC.Biomechanics;
 

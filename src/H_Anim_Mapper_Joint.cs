@@ -50,6 +50,7 @@ public class H_Anim_Mapper_Joint:H_Anim_Mapper {
                 {
                     ApplyRollConstraint(ref correctedQuaternion);
                 }
+                transform.rotation = correctedQuaternion;
 
                 prevPosition.Add(transform.position);
                 if (prevPosition.Count > 20)

@@ -1,0 +1,6 @@
+public interface Mapper
+{
+	void Map(IIRC.Biomechanics.BiomechanicalIRCMessage _biomechanical_IRC_message);
+
+	void GetLabel();
+}

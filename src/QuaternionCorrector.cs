@@ -1,0 +1,6 @@
+public static class QuaternionCorrector
+{
+	public static void Reset()
+	{
+	}
+}

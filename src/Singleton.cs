@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Singleton<T> : MonoSingleton<T> where T : MonoBehaviour
+{
+}
