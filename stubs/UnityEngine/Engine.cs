@@ -101,8 +101,14 @@ namespace UnityEngine
             Time.frameCount++;
         }
 
+        static readonly Dictionary<Type, int> s_Order = new Dictionary<Type, int>();
+
+        /// <summary>The project's script execution order: lower runs first, 0 by default.</summary>
+        public static void SetExecutionOrder(Type type, int order) => s_Order[type] = order;
+
         static List<MonoBehaviour> Behaviours() =>
-            GameObject.All.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            GameObject.All.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>())
+                .OrderBy(b => s_Order.TryGetValue(b.GetType(), out int order) ? order : 0).ToList();
 
         static void Broadcast(string message)
         {
@@ -289,6 +295,8 @@ namespace UnityEngine
 
     public static class Resources
     {
+        public static T[] FindObjectsOfTypeAll<T>() => GameObject.All.SelectMany(g => g.components).OfType<T>().ToArray();
+
         public static T Load<T>(string path) where T : Object
         {
             string folder = Path.Combine(Path.GetDirectoryName(typeof(Resources).Assembly.Location), "Resources");

@@ -152,8 +152,8 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            var result = new List<T>();
-            Collect(this, includeInactive, result);
+            var result = new List<T>(components.OfType<T>());
+            foreach (var child in transform.children.ToList()) Collect(child.gameObject, includeInactive, result);
             return result.ToArray();
         }
         static void Collect<T>(GameObject go, bool includeInactive, List<T> result)
