@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>A session folder for the IRC stand-in, written by the test.</summary>
+public sealed class SessionFolder : IDisposable
+{
+    public string Path { get; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "session-" + Guid.NewGuid().ToString("N"));
+    IRCServer.Server _server;
+
+    public SessionFolder(string language = "en-US", string gender = "MALE", string profile = "", string tracking = "", string keys = "")
+    {
+        Directory.CreateDirectory(Path);
+        System.IO.File.WriteAllText(File("Config.xml"), "<?xml version=\"1.0\"?><GameSettings><Language>" + language + "</Language><ScreenWidth>800</ScreenWidth><ScreenHeight>600</ScreenHeight></GameSettings>");
+        System.IO.File.WriteAllText(File("session.txt"), "gender=" + gender + "\npareticSide=RIGHT\ntrackingMode=UPPER_BODY\nnickname=tester\ngameID=42\n");
+        System.IO.File.WriteAllText(File("profile.txt"), profile);
+        System.IO.File.WriteAllText(File("tracking.txt"), tracking);
+        System.IO.File.WriteAllText(File("keys.txt"), keys);
+    }
+
+    public string File(string name) => System.IO.Path.Combine(Path, name);
+    public string Read(string name) => System.IO.File.Exists(File(name)) ? System.IO.File.ReadAllText(File(name)) : "";
+
+    public SessionFolder Serve()
+    {
+        _server = new IRCServer.Server(Path);
+        return this;
+    }
+
+    public void Dispose()
+    {
+        _server?.Dispose();
+        Directory.Delete(Path, true);
+    }
+}
+
+/// <summary>
+/// Runs code in an AppDomain of its own (the game's statics are per AppDomain), with what it
+/// prints captured and the values it puts handed back.
+/// </summary>
+public class GameRun
+{
+    public string Out;
+    public Dictionary<string, object> Values;
+    public T Get<T>(string key) => (T)Values[key];
+
+    public static GameRun In(SessionFolder session, CrossAppDomainDelegate body)
+    {
+        var domain = AppDomain.CreateDomain("game", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+        try
+        {
+            domain.SetData("session", session.Path);
+            domain.SetData("body", body);
+            domain.DoCallBack(Enter);
+            return new GameRun { Out = (string)domain.GetData("out"), Values = (Dictionary<string, object>)domain.GetData("values") };
+        }
+        finally
+        {
+            AppDomain.Unload(domain);
+        }
+    }
+
+    static void Enter()
+    {
+        var output = new StringWriter();
+        Console.SetOut(output);
+        AppDomain.CurrentDomain.SetData("values", new Dictionary<string, object>());
+        try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("body"))(); }
+        catch (Exception e) { output.WriteLine("[exception] " + e); }
+        finally { AppDomain.CurrentDomain.SetData("out", output.ToString()); }
+    }
+
+    public static string Session => (string)AppDomain.CurrentDomain.GetData("session");
+    public static void Put(string key, object value) => ((Dictionary<string, object>)AppDomain.CurrentDomain.GetData("values"))[key] = value;
+
+    /// <summary>Builds the host's scene on the session and runs frames until the game clock reaches the time.</summary>
+    public static void Play(float until)
+    {
+        Breakout.Program.Build(Session);
+        while (Time.time < until && !Application.HasQuit) EngineLoop.Frame(Breakout.Program.FrameTime);
+    }
+}
