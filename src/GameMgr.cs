@@ -513,7 +513,7 @@ public class GameMgr : MonoBehaviour
 
         if (br._Type == Brick.B_TYPE.PUP_BONUS)
         {
-            rndPowerup *= 2;
+            rndPowerup /= 2;
         }
 
         if (rndPowerup <= _powerupSpawnChance)

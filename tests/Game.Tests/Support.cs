@@ -75,6 +75,30 @@ public class GameRun
     public static string Session => (string)AppDomain.CurrentDomain.GetData("session");
     public static void Put(string key, object value) => ((Dictionary<string, object>)AppDomain.CurrentDomain.GetData("values"))[key] = value;
 
+    public static T Field<T>(object target, string name)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+            if (f != null) return (T)f.GetValue(target);
+        }
+        throw new MissingFieldException(name);
+    }
+
+    public static void Frames(float seconds)
+    {
+        float end = Time.time + seconds;
+        while (Time.time < end - 0.001f && !Application.HasQuit) EngineLoop.Frame(Breakout.Program.FrameTime);
+    }
+
+    /// <summary>Presses Next through the level's tips, as the tip panel's button does.</summary>
+    public static void StartPlaying()
+    {
+        while (GameMgr.Instance._State == GameMgr.GAME_STATE.INSTRUCTIONS) UIHelper.Instance.NextTip();
+    }
+
+    public static string Sound => UnityEngine.Object.FindObjectOfType<AudioController>().GetComponent<AudioSource>().clip?.name;
+
     /// <summary>Builds the host's scene on the session and runs frames until the game clock reaches the time.</summary>
     public static void Play(float until)
     {
