@@ -20,7 +20,7 @@ public class LocalizationService : MonoSingleton<LocalizationService>
         }
 
         int row;
-        if (key == null || !_rowByKey.TryGetValue(key, out row))
+        if (!_rowByKey.TryGetValue(key, out row))
         {
             return key;
         }
