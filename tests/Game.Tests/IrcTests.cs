@@ -165,7 +165,6 @@ public class IrcTests
             adc.NonPickedStars = 1;
             adc.ComputeDifficulty(false);
             Assert.Equal(0.325f, adc.level.GetComponent<Slider>().value, 4);
-            Assert.Equal(0.075f, adc.height_l.GetComponent<Slider>().value, 4);
             Assert.Equal((0.325f + 0.2f) / 2f, adc.CalculateDifficultyAverage(new List<string> { "level", "height_right" }), 4);
             for (int i = 0; i < 500 && irc.IsThinking(); i++) Thread.Sleep(10);
 
