@@ -265,13 +265,10 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1024;
         public static int height { get; private set; } = 768;
-        public static bool fullScreen { get; private set; }
-
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
     }
 
@@ -316,7 +313,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; }
         public Scene(string name) { this.name = name; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager

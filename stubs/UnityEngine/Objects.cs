@@ -262,9 +262,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             invocations.Add(new EngineLoop.Invocation { method = methodName, next = Time.time + time, rate = repeatRate });
-        public void CancelInvoke() => invocations.Clear();
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -272,7 +269,7 @@ namespace UnityEngine
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform m_Parent;
@@ -281,10 +278,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public Transform root => m_Parent == null ? this : m_Parent.root;
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

@@ -39,7 +39,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         bool m_Sleeping;
-        public bool isKinematic;
         public void Sleep() => m_Sleeping = true;
         public void WakeUp() => m_Sleeping = false;
         public bool IsSleeping() => m_Sleeping;
@@ -77,7 +76,6 @@ namespace UnityEngine
         /// <summary>The host's part: names a layer, as the project's tag manager would.</summary>
         public static void Define(int layer, string layerName) => s_Names[layer] = layerName;
         public static int NameToLayer(string layerName) => Array.IndexOf(s_Names, layerName);
-        public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public static class Physics

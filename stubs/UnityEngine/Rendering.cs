@@ -10,22 +10,18 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public int width { get; }
-        public int height { get; }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object { }
 
     public class Material : Object
     {
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         public Color color = Color.white;
         public Texture mainTexture;
         public Vector2 mainTextureOffset;
         public Material(string name) { this.name = name; }
-        public void SetFloat(string propertyName, float value) => m_Floats[propertyName] = value;
-        public float GetFloat(string propertyName) => m_Floats.TryGetValue(propertyName, out var v) ? v : 0f;
+        public void SetFloat(string propertyName, float value) { }
     }
 
     public class Renderer : Component
@@ -128,7 +124,6 @@ namespace UnityEngine
         float m_StartedAt = float.NegativeInfinity;
         public AudioClip clip;
         public void Play() => m_StartedAt = Time.time;
-        public void Stop() => m_StartedAt = float.NegativeInfinity;
         public bool isPlaying => clip != null && Time.time < m_StartedAt + clip.length;
     }
 }
