@@ -22,16 +22,6 @@ public class ComponentTests
     static T Make<T>(string name, Vector3 position, params System.Type[] more) where T : Component =>
         Scene.Obj(name, null, position, more.Concat(new[] { typeof(T) }).ToArray()).GetComponent<T>();
 
-    static string Printed(System.Action action)
-    {
-        var previous = System.Console.Out;
-        var output = new StringWriter();
-        System.Console.SetOut(output);
-        try { action(); }
-        finally { System.Console.SetOut(previous); }
-        return output.ToString();
-    }
-
     [Fact]
     public void J12_TeleportWallSendsABallToTheTargetReversed()
     {
@@ -321,7 +311,7 @@ public class ComponentTests
         Frames(4);
         Assert.Equal(Color.white, Init());
         Assert.Equal(JointObserverBase.STATES.TRANSITION, jot.GetStatus());
-        string printed = Printed(() => Frames(20));
+        string printed = SessionFolder.Printed(() => Frames(20));
         Assert.Contains("Bien!", printed);
         Assert.Equal(JointObserverBase.STATES.SUCCESS, jot.GetStatus());
     }
@@ -363,7 +353,7 @@ public class ComponentTests
         Assert.True(second == null);
         Assert.False(vib.Init());
 
-        string printed = Printed(() =>
+        string printed = SessionFolder.Printed(() =>
         {
             vib.SendVibration(true, VibrationManager.VIB_DUR.SHORT);
             vib.SendVibration(false, "8");

@@ -30,16 +30,6 @@ public class IrcTests
         public override void GetLabel() { }
     }
 
-    static string Capture(System.Action action)
-    {
-        var previous = System.Console.Out;
-        var output = new StringWriter();
-        System.Console.SetOut(output);
-        try { action(); }
-        finally { System.Console.SetOut(previous); }
-        return output.ToString();
-    }
-
     [Fact]
     public void J19_TrackedMessagesReachEveryEnabledMapper()
     {
@@ -81,7 +71,7 @@ public class IrcTests
             H_Anim_GenericController.GenericControllers.Add("l_wrist_confidence", 0f);
             var grasps = new List<bool>();
 
-            string printed = Capture(() =>
+            string printed = SessionFolder.Printed(() =>
             {
                 EngineLoop.Frame(0.02f);
                 grasp.L_hand_Grasp.AddListener(grasps.Add);
@@ -217,7 +207,7 @@ public class IrcTests
     [Fact]
     public void WithoutAServerTheProxySaysSoAndTheControllerGoesOn()
     {
-        string printed = Capture(() =>
+        string printed = SessionFolder.Printed(() =>
         {
             Singleton<IRC_Proxy>.Instance.Awake_IRC();
             var root = Scene.Obj("controller", null, Vector3.zero, typeof(H_Anim_Controller));

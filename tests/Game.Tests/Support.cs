@@ -34,6 +34,17 @@ public sealed class SessionFolder : IDisposable
         _server?.Dispose();
         Directory.Delete(Path, true);
     }
+
+    /// <summary>What the code run in this AppDomain prints.</summary>
+    public static string Printed(Action action)
+    {
+        var previous = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try { action(); }
+        finally { Console.SetOut(previous); }
+        return output.ToString();
+    }
 }
 
 /// <summary>
