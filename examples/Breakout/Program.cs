@@ -27,11 +27,10 @@ namespace Breakout
                 Console.WriteLine("[input] " + string.Join(" ", line.Skip(1)));
                 Do(line[1], line.Length > 2 ? float.Parse(line[2], CultureInfo.InvariantCulture) : 0f);
             }
-            var player = GameObject.FindGameObjectWithTag("Player");
             if (Time.time >= _nextReport && GameMgr.Instance != null && GameMgr.Instance._State == GameMgr.GAME_STATE.RUN)
             {
                 _nextReport = Time.time + 1f;
-                Console.WriteLine("[paddle] x=" + player.transform.position.x.ToString("0.00", CultureInfo.InvariantCulture));
+                Console.WriteLine("[paddle] x=" + GameObject.FindGameObjectWithTag("Player").transform.position.x.ToString("0.00", CultureInfo.InvariantCulture));
             }
         }
 

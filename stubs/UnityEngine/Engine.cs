@@ -62,7 +62,7 @@ namespace UnityEngine
                     startedAny = false;
                     foreach (var b in Behaviours().Where(b => b.awoken && !b.started))
                     {
-                        if (!b.isActiveAndEnabled || b.started) continue;
+                        if (!b.isActiveAndEnabled) continue;
                         b.started = true;
                         startedAny = true;
                         Send(b, "Start");
