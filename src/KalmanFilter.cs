@@ -33,7 +33,7 @@ public abstract class DiscreteKalmanFilter {
         Matrix P_3 = P_2 + Q;
         Matrix Ht = H.GetTranspose();
         Matrix K = P_3 * Ht * (H * P_3 * Ht + R).Inverse();
-        x_1 = xk_ + K * (z + H * x_1 * -1d);
+        x_1 = xk_ + K * (z + H * xk_ * -1d);
         Pk_1 = (new Matrix(dimension) + K * H * -1d) * P_3;
     }
 

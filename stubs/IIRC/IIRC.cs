@@ -12,7 +12,7 @@ namespace IIRC
 {
     public enum PareticSide { LEFT, RIGHT, Unknows }
 
-    public enum Gender { MALE, FEMALE, NOT_SPECIFIED, UNSPECIFIED = NOT_SPECIFIED, Unknows = NOT_SPECIFIED }
+    public enum Gender { NOT_SPECIFIED, MALE, FEMALE, UNSPECIFIED = NOT_SPECIFIED, Unknows = NOT_SPECIFIED }
 
     public enum TrackingMode { UNKNOWN, UPPER_BODY, FULL_BODY }
 

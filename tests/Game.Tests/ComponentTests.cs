@@ -409,8 +409,11 @@ public class ComponentTests
     {
         var warning = Make<Warning>("warning", Vector3.zero, typeof(MeshRenderer));
         warning.GetComponent<MeshRenderer>().material = new Material("warning");
-        warning.man_up = new Texture2D(1, 1) { name = "up" };
-        warning.man_down = new Texture2D(1, 1) { name = "down" };
+        warning.man_up = new Texture2D(1, 1) { name = "man up" };
+        warning.man_down = new Texture2D(1, 1) { name = "man down" };
+        warning.woman_up = new Texture2D(1, 1) { name = "woman up" };
+        warning.woman_down = new Texture2D(1, 1) { name = "woman down" };
+        Random.InitState(Enumerable.Range(0, 100).First(s => { Random.InitState(s); return Random.value <= 0.5f; }));
         Frames(1);
         Assert.False(warning.GetComponent<Renderer>().enabled);
         warning.isActive = true;
@@ -421,7 +424,7 @@ public class ComponentTests
             textures.Add(warning.GetComponent<Renderer>().material.mainTexture?.name);
         }
         Assert.True(warning.GetComponent<Renderer>().enabled);
-        Assert.Equal(new[] { null, "up", "down", "up" }, textures.Where((t, i) => i == 0 || textures[i - 1] != t));
+        Assert.Equal(new[] { null, "woman up", "woman down", "woman up" }, textures.Where((t, i) => i == 0 || textures[i - 1] != t));
     }
 
     [Fact]
@@ -486,9 +489,11 @@ public class ComponentTests
         Lazy lazy = Lazy.Instance;
         Assert.Equal("Lazy", lazy.gameObject.name);
         Assert.Same(lazy, Lazy.Instance);
+        Assert.True(lazy.IsLive());
         Frames(1);
         Object.Destroy(lazy.gameObject);
         Frames(1);
         Assert.Null(Lazy.Instance);
+        Assert.False(lazy.IsLive());
     }
 }

@@ -81,6 +81,20 @@ public class PublicCallsTests
         }
         Assert.Equal(2f, x, 2);
         Assert.Equal(new Vector3(1f, -2f, 3f), p);
+
+        foreach (double friction in new[] { 0d, 1d })
+        {
+            var ramp = new KalmanFilter_1DPosition { positionVariance = 0.01, velocityVariance = 0.01, positionMeasurementVariance = 1e-6, velocityMeasurementVariance = 1e-6, friction_model = friction };
+            var ramp3 = new KalmanFilter_3DPosition { positionVariance = 0.01, velocityVariance = 0.01, positionMeasurementVariance = 1e-6, velocityMeasurementVariance = 1e-6, friction_model = friction };
+            for (int i = 0; i <= 40; i++)
+            {
+                float t = i * 0.1f;
+                x = ramp.Filter(t);
+                p = ramp3.Filter(new Vector3(t, -t / 2, t / 5), new Vector3(0.1f, -0.05f, 0.02f));
+                Assert.InRange(x, t - 0.01f, t + 0.01f);
+                Assert.InRange((p - new Vector3(t, -t / 2, t / 5)).magnitude, 0f, 0.01f);
+            }
+        }
     }
 
     [Fact]
