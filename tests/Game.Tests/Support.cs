@@ -75,12 +75,12 @@ public class GameRun
 
     static void Enter()
     {
-        var output = new StringWriter();
-        Console.SetOut(output);
         AppDomain.CurrentDomain.SetData("values", new Dictionary<string, object>());
-        try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("body"))(); }
-        catch (Exception e) { output.WriteLine("[exception] " + e); }
-        finally { AppDomain.CurrentDomain.SetData("out", output.ToString()); }
+        AppDomain.CurrentDomain.SetData("out", SessionFolder.Printed(() =>
+        {
+            try { ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("body"))(); }
+            catch (Exception e) { Console.WriteLine("[exception] " + e); }
+        }));
     }
 
     public static string Session => (string)AppDomain.CurrentDomain.GetData("session");
