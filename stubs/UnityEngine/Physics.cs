@@ -83,12 +83,13 @@ namespace UnityEngine
         static readonly HashSet<int> s_Ignored = new HashSet<int>();
         static HashSet<Tuple<Collider, Collider>> s_Touching = new HashSet<Tuple<Collider, Collider>>();
 
+        static int LayerPair(int layer1, int layer2) => Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
+
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
-            int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
-            if (ignore) s_Ignored.Add(key); else s_Ignored.Remove(key);
+            if (ignore) s_Ignored.Add(LayerPair(layer1, layer2)); else s_Ignored.Remove(LayerPair(layer1, layer2));
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_Ignored.Contains(Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2));
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => s_Ignored.Contains(LayerPair(layer1, layer2));
 
         internal static void Reset() => s_Touching.Clear();
 
