@@ -2,6 +2,7 @@
  * Keeps the latest position of one named joint from incoming biomechanical messages in kposition,
  * which Equilibrium reads every frame.
  */
+using System.Globalization;
 using UnityEngine;
 using IIRC.Biomechanics;
 
@@ -34,6 +35,6 @@ public class CustomJointMapper : H_Anim_Mapper
         // fewer than three parts throws.
         string[] mm = IrcMsg.Split(' ');
 
-        return (new Vector3(-System.Convert.ToSingle(mm[0]), System.Convert.ToSingle(mm[1]), System.Convert.ToSingle(mm[2])));
+        return (new Vector3(-System.Convert.ToSingle(mm[0], CultureInfo.InvariantCulture), System.Convert.ToSingle(mm[1], CultureInfo.InvariantCulture), System.Convert.ToSingle(mm[2], CultureInfo.InvariantCulture)));
     }
 }

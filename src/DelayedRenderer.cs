@@ -16,6 +16,7 @@ public class DelayedRenderer : MonoBehaviour
     {
         if (status != STATES.ACTIVE && status != STATES.TRANSITION_ACTIVE)
         {
+            StopAllCoroutines();
             StartCoroutine(CIn(delay));
         }
     }
@@ -24,6 +25,7 @@ public class DelayedRenderer : MonoBehaviour
     {
         if (status != STATES.INACTIVE && status != STATES.TRANSITION_INACTIVE)
         {
+            StopAllCoroutines();
             StartCoroutine(COut(delay));
         }
     }

@@ -12,6 +12,7 @@ public class Filter : MonoBehaviour
 
     Vector3 averageDisplacement;
     Vector3 lastTargetPosition;
+    Vector3 velocity;
 
 
     void Update()
@@ -21,7 +22,6 @@ public class Filter : MonoBehaviour
 
         Vector3 displacement = noisyTarget.transform.position - lastTargetPosition;
         lastTargetPosition = noisyTarget.transform.position;
-        Vector3 velocity = Vector3.zero;
         averageDisplacement = Vector3.SmoothDamp(averageDisplacement, displacement, ref velocity, avgAmount * Time.deltaTime * 100);
         if (FilterActive)
         {

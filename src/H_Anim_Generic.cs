@@ -5,6 +5,7 @@
  * grandparent's world position plus a fixed offset.
  */
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -53,6 +54,6 @@ public class H_Anim_Generic : H_Anim_Mapper
         string[] tokens = IrcMsg.Split(' ');
         // "0.5 1.2 -0.3" gives (-0.5, 1.2, -0.3); fewer than three tokens throws, and extra tokens
         // are ignored.
-        return new Vector3(-System.Convert.ToSingle(tokens[0]), System.Convert.ToSingle(tokens[1]), System.Convert.ToSingle(tokens[2]));
+        return new Vector3(-System.Convert.ToSingle(tokens[0], CultureInfo.InvariantCulture), System.Convert.ToSingle(tokens[1], CultureInfo.InvariantCulture), System.Convert.ToSingle(tokens[2], CultureInfo.InvariantCulture));
     }
 }

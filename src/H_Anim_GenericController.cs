@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class H_Anim_GenericController : H_Anim_Mapper
@@ -69,11 +70,11 @@ public abstract class H_Anim_Mapper : MonoBehaviour, Mapper
 					Quaternion toblenderaxispitch = Quaternion.identity;
 					Quaternion toblenderaxisroll = Quaternion.identity;
 					if (IRCOrientationArray[1] != "unknown")
-						toblenderaxisyaw = Quaternion.Euler(0, -(float)Convert.ToDouble(IRCOrientationArray[1]), 0);
+						toblenderaxisyaw = Quaternion.Euler(0, -(float)Convert.ToDouble(IRCOrientationArray[1], CultureInfo.InvariantCulture), 0);
 					if (IRCOrientationArray[2] != "unknown")
-						toblenderaxispitch = Quaternion.Euler((float)Convert.ToDouble(IRCOrientationArray[2]) - 90, 0, 0);
+						toblenderaxispitch = Quaternion.Euler((float)Convert.ToDouble(IRCOrientationArray[2], CultureInfo.InvariantCulture) - 90, 0, 0);
 					if (IRCOrientationArray[3] != "unknown")
-						toblenderaxisroll = Quaternion.Euler(0, 0, -(float)Convert.ToDouble(IRCOrientationArray[3]));
+						toblenderaxisroll = Quaternion.Euler(0, 0, -(float)Convert.ToDouble(IRCOrientationArray[3], CultureInfo.InvariantCulture));
 
 					orientationResult = toblenderaxisroll * toblenderaxisyaw * toblenderaxispitch;
 				}
@@ -83,10 +84,10 @@ public abstract class H_Anim_Mapper : MonoBehaviour, Mapper
 				{
 					throw new System.ArgumentException("Invalid parameter count:" + IRCOrientationArray.Length + ". Expecting 5.");
 				}
-				orientationResult.x = -Convert.ToSingle(IRCOrientationArray[1]);
-				orientationResult.y = -Convert.ToSingle(IRCOrientationArray[2]);
-				orientationResult.z = -Convert.ToSingle(IRCOrientationArray[3]);
-				orientationResult.w = Convert.ToSingle(IRCOrientationArray[4]);
+				orientationResult.x = -Convert.ToSingle(IRCOrientationArray[1], CultureInfo.InvariantCulture);
+				orientationResult.y = -Convert.ToSingle(IRCOrientationArray[2], CultureInfo.InvariantCulture);
+				orientationResult.z = -Convert.ToSingle(IRCOrientationArray[3], CultureInfo.InvariantCulture);
+				orientationResult.w = Convert.ToSingle(IRCOrientationArray[4], CultureInfo.InvariantCulture);
 
 
 				break;

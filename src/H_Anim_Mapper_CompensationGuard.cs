@@ -9,7 +9,7 @@ public class H_Anim_Mapper_CompensationGuard : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        H_Anim_GenericController.GenericControllers.Add("compensation_guard", 0.0f);
+        H_Anim_GenericController.GenericControllers["compensation_guard"] = 0.0f;
         Visualizer = GameObject.Find("HeadTrackingOutOfBounds").gameObject as GameObject;
     }
 

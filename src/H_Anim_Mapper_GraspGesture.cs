@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -28,8 +29,8 @@ public class H_Anim_Mapper_GraspGesture : H_Anim_Mapper
 
 	void Awake()
 	{
-		L_hand_Grasp = new L_hand_graspEvent();
-		R_hand_Grasp = new L_hand_graspEvent();
+		L_hand_Grasp = L_hand_Grasp ?? new L_hand_graspEvent();
+		R_hand_Grasp = R_hand_Grasp ?? new L_hand_graspEvent();
 	}
 
 
@@ -49,12 +50,12 @@ public class H_Anim_Mapper_GraspGesture : H_Anim_Mapper
 
 			if (anatomyController.part_name.Equals("r_hand_flexion"))
 			{
-				r_hand_flexion = Convert.ToSingle(anatomyController.getValue());
+				r_hand_flexion = Convert.ToSingle(anatomyController.getValue(), CultureInfo.InvariantCulture);
 			}
 
 			if (anatomyController.part_name.Equals("l_hand_flexion"))
 			{
-				l_hand_flexion = Convert.ToSingle(anatomyController.getValue());
+				l_hand_flexion = Convert.ToSingle(anatomyController.getValue(), CultureInfo.InvariantCulture);
 			}
 
 		}

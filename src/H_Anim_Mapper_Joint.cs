@@ -82,6 +82,7 @@ public class H_Anim_Mapper_Joint:H_Anim_Mapper {
 
         if (newX.x == 0)
         {
+            GameObject.Destroy(_clone);
             return;
         }
         //complete with any if its unitary module is 1

@@ -1,6 +1,7 @@
 using UnityEngine;
 using IIRC.Biomechanics;
 using System;
+using System.Globalization;
 
 public class H_Anim_Mapper_Position:H_Anim_Mapper {
 	public H_Anim_Specification.HAnimJoints HAnimJoint;
@@ -34,6 +35,7 @@ public class H_Anim_Mapper_Position:H_Anim_Mapper {
     }
 
     public override void Map(BiomechanicalIRCMessage _biomechanical_IRC_message) {
+        bool measured = false;
         if (_biomechanical_IRC_message.GetType().Name.Equals("IDirectJointController"))
         {
             IDirectJointController idc = (IDirectJointController)_biomechanical_IRC_message;
@@ -43,6 +45,7 @@ public class H_Anim_Mapper_Position:H_Anim_Mapper {
                 if (!float.IsNaN(vector.x) && !float.IsNaN(vector.y) && !float.IsNaN(vector.z) && !float.IsInfinity(vector.x) && !float.IsInfinity(vector.y) && !float.IsInfinity(vector.z))
                 {
                     this.transform.localPosition = vector;
+                    measured = true;
                 }             
 
 
@@ -71,7 +74,7 @@ public class H_Anim_Mapper_Position:H_Anim_Mapper {
         kf_z.velocity_model = velocity;
         kf_z.friction_model = friction;
 
-        if (this.Filter)
+        if (this.Filter && measured)
         {
             Vector3 filtered = new Vector3(kf_x.Filter(transform.position.x), kf_y.Filter(transform.position.y), kf_z.Filter(transform.position.z));
             if (!float.IsNaN(filtered.x))
@@ -84,7 +87,7 @@ public class H_Anim_Mapper_Position:H_Anim_Mapper {
 
 	private Vector3 Parse(string IrcMsg){        
 		string[] words=IrcMsg.Split(' ');
-		return new Vector3(-Convert.ToSingle(words[0]),Convert.ToSingle(words[1]),Convert.ToSingle(words[2]));
+		return new Vector3(-Convert.ToSingle(words[0], CultureInfo.InvariantCulture),Convert.ToSingle(words[1], CultureInfo.InvariantCulture),Convert.ToSingle(words[2], CultureInfo.InvariantCulture));
 	}
 
     

@@ -13,7 +13,7 @@ public class JointClone : MonoBehaviour {
 
     public Vector3 positionOffset = Vector3.zero;
 
-    public Quaternion rotationOffset;
+    public Quaternion rotationOffset = Quaternion.identity;
 
     void LateUpdate() {
         transform.position = JointToClone.transform.position+positionOffset;

@@ -17,7 +17,7 @@ public class JointObserverTriggered : JointObserverBase
 
     protected override void StateLogic()
     {
-        if (status == STATES.STARTED && status == STATES.TRANSITION)
+        if (status == STATES.STARTED || status == STATES.TRANSITION)
         {
             if (Time.time - chrono > timeout)
             {

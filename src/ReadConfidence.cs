@@ -7,8 +7,8 @@ public class ReadConfidence : Singleton<ReadConfidence>
     private bool r_hand_tracked;
     void Start()
     {
-        H_Anim_GenericController.GenericControllers.Add("l_wrist_confidence", 0.0f);
-        H_Anim_GenericController.GenericControllers.Add("r_wrist_confidence", 0.0f);
+        H_Anim_GenericController.GenericControllers["l_wrist_confidence"] = 0.0f;
+        H_Anim_GenericController.GenericControllers["r_wrist_confidence"] = 0.0f;
     }
 
     public bool GetTrackingState(IIRC.PareticSide hand)

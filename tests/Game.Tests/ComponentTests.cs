@@ -172,6 +172,7 @@ public class ComponentTests
     [Fact]
     public void J18_CompensationGuardShowsAndHidesTheHeadWarning()
     {
+        H_Anim_GenericController.GenericControllers["compensation_guard"] = 0f;
         var guard = Make<H_Anim_Mapper_CompensationGuard>("HeadTrackingOutOfBounds", Vector3.zero, typeof(MeshRenderer), typeof(DelayedRenderer));
         var renderer = guard.GetComponent<MeshRenderer>();
         Frames(1);
@@ -183,6 +184,13 @@ public class ComponentTests
         H_Anim_GenericController.GenericControllers["compensation_guard"] = 0f;
         Frames(2);
         Assert.False(renderer.enabled);
+
+        var delayed = guard.GetComponent<DelayedRenderer>();
+        delayed.In(0);
+        delayed.Out(10);
+        delayed.In(1);
+        Frames(12);
+        Assert.True(renderer.enabled);
     }
 
     [Fact]
@@ -265,15 +273,18 @@ public class ComponentTests
         Assert.Equal("ARM STARTED TRANSITION SUCCESS INACTIVE ARM STARTED TRANSITION FAIL INACTIVE", string.Join(" ", seen));
 
         var triggered = Observer<JointObserverTriggered>();
+        seen = Watch(triggered);
         triggered.Arm(reset: false);
         triggered.trackedCoords = Vector3.zero;
         Frames(2);
         triggered.trackedCoords = new Vector3(0.5f, 0, 0);
         Frames(30);
-        Assert.Equal(JointObserverBase.STATES.TRANSITION, triggered.GetStatus());
+        triggered.Arm(reset: false);
+        triggered.trackedCoords = Vector3.zero;
+        Frames(2);
         triggered.trackedCoords = new Vector3(1, 0, 0);
-        Frames(1);
-        Assert.Equal(JointObserverBase.STATES.SUCCESS, triggered.GetStatus());
+        Frames(2);
+        Assert.Equal("ARM STARTED TRANSITION FAIL INACTIVE ARM STARTED TRANSITION SUCCESS", string.Join(" ", seen));
         triggered.Reset();
         triggered.trackedCoords = new Vector3(9, 0, 0);
         Frames(2);
@@ -438,6 +449,9 @@ public class ComponentTests
         clone.cloneOrientation = true;
         clone.positionOffset = Vector3.up;
         clone.rotationOffset = Quaternion.Euler(0, 45, 0);
+        var plain = Make<JointClone>("plain", Vector3.zero);
+        plain.JointToClone = joint;
+        plain.cloneOrientation = true;
         var filter = Make<Filter>("filter", Vector3.zero);
         filter.noisyTarget = joint;
         var raw = Make<Filter>("raw", Vector3.zero);
@@ -448,6 +462,7 @@ public class ComponentTests
         Frames(1);
         Assert.Equal(new Vector3(1, 3, 3), clone.transform.position);
         Assert.Equal(Quaternion.Euler(0, 90, 0), clone.transform.rotation);
+        Assert.Equal(joint.transform.rotation, plain.transform.rotation);
         Assert.Equal(joint.transform.position, raw.transform.position);
         Assert.InRange(filter.transform.position.x, 0.001f, 0.9f);
         Assert.Equal(new Vector3(7, 8, 9), inspector.WorldTransform);

@@ -18,6 +18,14 @@ public class IrcTests
     static T Mapper<T>(string name, Transform parent) where T : Component =>
         Scene.Obj(name, parent, Vector3.zero, typeof(T)).GetComponent<T>();
 
+    /// <summary>The test thread's culture for a while, e.g. one that writes decimals with a comma.</summary>
+    sealed class Culture : System.IDisposable
+    {
+        readonly System.Globalization.CultureInfo m_Previous = Thread.CurrentThread.CurrentCulture;
+        public Culture(string name) { Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(name); }
+        public void Dispose() { Thread.CurrentThread.CurrentCulture = m_Previous; }
+    }
+
     class Orientation : H_Anim_Mapper
     {
         public static Quaternion Parse(string text) => parseIRCOrientation(text);
@@ -36,6 +44,7 @@ public class IrcTests
         const string tracking = "joint l_wrist_pos 0.5 1.2 -0.3;joint r_wrist_pos 0.1 0.2 0.3;joint l_elbow 0 0 0 YPR 30 20 10;" +
             "joint r_elbow 0 0 0 Quaternion 0 0.7071068 0 0.7071068;controller l_wrist_confidence 1;controller other 5;anatomy l_hand_flexion 0.8;joint head 0.1 1.6 0.2\n" +
             "joint l_wrist_pos NaN 1 1;anatomy l_hand_flexion 0\n";
+        using (new Culture("de-DE"))
         using (new SessionFolder(tracking: tracking).Serve())
         {
             var root = Scene.Obj("controller", null, new Vector3(0, 1, 0), typeof(H_Anim_Controller)).GetComponent<H_Anim_Controller>().Set("DebugMsg", true);
@@ -70,11 +79,12 @@ public class IrcTests
             Mapper<H_Anim_GenericController>("controllers", root.transform);
             H_Anim_GenericController.GenericControllers.Add("l_wrist_confidence", 0f);
             var grasps = new List<bool>();
+            grasp.L_hand_Grasp = new H_Anim_Mapper_GraspGesture.L_hand_graspEvent();
+            grasp.L_hand_Grasp.AddListener(grasps.Add);
 
             string printed = SessionFolder.Printed(() =>
             {
                 EngineLoop.Frame(0.02f);
-                grasp.L_hand_Grasp.AddListener(grasps.Add);
                 EngineLoop.Frame(0.02f);
             });
 
@@ -90,14 +100,14 @@ public class IrcTests
             Assert.False(H_Anim_GenericController.GenericControllers.ContainsKey("other"));
             Assert.Equal(new Vector3(-0.1f, 1.6f, 0.2f), head.kposition);
             Assert.Equal(Vector3.zero, off.kposition);
-            Assert.Equal(new[] { false }, grasps);
+            Assert.Equal(new[] { true, false }, grasps);
             Assert.Equal(0f, grasp.l_hand_flexion);
             Assert.Contains("l_wrist_pos 0.5 1.2 -0.3", printed);
             Assert.Contains("other 5", printed);
 
-            Vector3 first = filtered.transform.localPosition;
+            var once = new KalmanFilter_1DPosition { positionVariance = 0.01, velocityVariance = 0.01, positionMeasurementVariance = 0.1, velocityMeasurementVariance = 0.1 };
+            Assert.Equal(once.Filter(-0.1f), filtered.transform.localPosition.x);
             for (int i = 0; i < 100; i++) EngineLoop.Frame(0.02f);
-            Assert.NotEqual(new Vector3(-0.1f, 0.2f, 0.3f), first);
             Assert.Equal(-0.1f, filtered.transform.localPosition.x, 2);
             Assert.Equal(0.3f, filtered.transform.localPosition.z, 2);
         }
