@@ -179,7 +179,7 @@ public class Ball : MonoBehaviour
 
             case B_STATE.DISSAPEAR:
                 _timer += Time.deltaTime;
-                _mat.color = new Color(1f, 1f, 1f, Mathf.Lerp(1f, 0f, _spawningFadeAC.Evaluate(_timer/_spawnTime)));
+                _mat.color = new Color(1f, 1f, 1f, Mathf.Lerp(1f, 0f, _spawningFadeAC.Evaluate(_timer/_dissapearTime)));
                 // When the fade ends, a ball that GameMgr still accepts through CheckBall is only
                 // deactivated; otherwise DestroyBall reports it.
                 if ( _timer >= _dissapearTime ) {
@@ -313,7 +313,7 @@ public class Ball : MonoBehaviour
 
         // If a raycast from the ball along _dir meets WallMask within 0.6 units, x is flipped to
         // steer away from the wall.
-        if ( Physics.Raycast(transform.position, _dir, 0.6f, (int)GameMgr.Instance.WallMask) ) {
+        if ( Physics.Raycast(transform.position, Dir, 0.6f, (int)GameMgr.Instance.WallMask) ) {
             _dir.x *= -1f;
         }
 
@@ -423,14 +423,14 @@ public class Ball : MonoBehaviour
 
     /// <summary>
     /// The state before pausing is saved so resuming restores it; calling with true while already
-    /// paused also reaches the resume branch, and false while not paused does nothing.
+    /// paused, or with false while not paused, does nothing.
     /// </summary>
     public void Pause(bool pause) {
         if ( pause && _state != B_STATE.PAUSED ) {
             _lastState = _state;
             _state = B_STATE.PAUSED;
         }
-        else if ( _state == B_STATE.PAUSED ) {
+        else if ( !pause && _state == B_STATE.PAUSED ) {
             _state = _lastState;
         }
     }

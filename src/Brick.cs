@@ -158,6 +158,7 @@ public class Brick : MonoBehaviour
             GetComponent<Renderer>().material = GameMgr.Instance.GetBrickMaterial(B_TYPE.HARD, true);
             _animating = true;
             _animationIndex = 0;
+            _timer = 0;
 
             GameMgr.Instance.AddScore(1);
 

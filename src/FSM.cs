@@ -255,7 +255,7 @@ public class FSM : ScriptableObject {
 						cb.stateTo 		= getStateLabel(T.destination);
 						cb.input		= _in.Key.ToString();
 						// Call...
-						changed(cb);
+						changed?.Invoke(cb);
 						// reset the trigger..
 						if ( In.InputType == INPUT_TYPE.TRIGGER )
 						{
@@ -292,7 +292,7 @@ public class FSM : ScriptableObject {
 				cb.stateTo 		= getStateLabel(DT.destination);
 				cb.input		= "FSM_DEFAULT";
 				/// Call...
-				changed(cb);
+				changed?.Invoke(cb);
 
 				/// Done...
 				return;
@@ -338,7 +338,7 @@ public class FSM : ScriptableObject {
 		cb.stateFrom 	= getStateLabel(CurrentState);
 		cb.stateTo 		= string.Empty;
 		cb.input		= "RESET";
-		reset(cb);
+		reset?.Invoke(cb);
 
 		if(trace)
 			Debug.Log("FSM Reset. State:" + getStateLabel(CurrentState));

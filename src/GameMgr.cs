@@ -468,7 +468,7 @@ public class GameMgr : MonoBehaviour
             _ballList[0].DestroyBall();
         }
 
-        foreach (var powerup in _powerupPoolList)
+        foreach (var powerup in _powerupPoolList.ToArray())
         {
             if (powerup._State == Powerup.PU_STATE.RUN)
             {
@@ -712,6 +712,7 @@ public class GameMgr : MonoBehaviour
                     switch (br._Type)
                     {
                         case Brick.B_TYPE.REGULAR:
+                        case Brick.B_TYPE.PUP_BONUS:
                             SetBrickExplosion(br.transform.position+Vector3.up * 0.1f, (br.transform.position - pos).normalized, br._Type, b);
                             br.BrickDamaged(b);
                             break;
@@ -882,6 +883,8 @@ public class GameMgr : MonoBehaviour
             return;
 
         _currentPowerupPoolIndex--;
+        _powerupPoolList.Remove(pup);
+        _powerupPoolList.Insert(_currentPowerupPoolIndex, pup);
         pup._State = Powerup.PU_STATE.IDLE;
         pup.gameObject.SetActive(false);
     }
@@ -928,7 +931,7 @@ public class GameMgr : MonoBehaviour
             UnityEngine.Cursor.visible = true;
             model.GetComponentInChildren<SkinnedMeshRenderer>().enabled = false;
         }
-        else if (_state == GAME_STATE.PAUSED)
+        else if (!pause && _state == GAME_STATE.PAUSED)
         {
             _state = _lastState;
             UnityEngine.Cursor.visible = UIHelper.Instance.SlidersShown;
@@ -971,7 +974,7 @@ public class GameMgr : MonoBehaviour
     public void CleanupPowerups()
     {
         int activeCount = _currentPowerupPoolIndex;
-        for (int i = 0; i < activeCount; i++)
+        for (int i = activeCount - 1; i >= 0; i--)
         {
             PowerupDestroyed(_powerupPoolList[i]);
         }

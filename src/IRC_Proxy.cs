@@ -65,10 +65,10 @@ public class IRC_Proxy:Singleton<IRC_Proxy> {
     }
 
     IEnumerator DelayedQuit() {
+        allowQuit = true;
         if (!simulationResolved) {
             this.IRCConnectionGeneric.SimulationCompleted();
         }
-        allowQuit = true;
         yield return null;
         UnityEngine.Application.Quit();
     }	
@@ -153,7 +153,7 @@ public class IRC_Proxy:Singleton<IRC_Proxy> {
     public float getDifficultyModulatorValue(string dmKey) {
         float value = float.NaN;
         try {
-            value = Convert.ToSingle(IRC_Proxy.Instance.dm_OutputFromIRC[dmKey]);
+            value = Convert.ToSingle(IRC_Proxy.Instance.dm_OutputFromIRC[dmKey] ?? value);
 		} catch(Exception e) {
 			UnityEngine.Debug.Log(e.Message);
 		}

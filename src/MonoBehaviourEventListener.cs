@@ -1,11 +1,12 @@
 /*
  * Provides a static broadcast: every listener subclass registered through CustomEvent.AddListener
  * gets onEventReceived called on each CustomEvent.Trigger, with the sender's name and a signature
- * string.
+ * string. Trigger first drops the listeners that have been destroyed.
  */
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// A custom event that allows other scripts to invoke a function on all registered objects.
@@ -42,6 +43,7 @@ public class MonoBehaviourEventListener : MonoBehaviour {
 
 		public static void Trigger(string sender_name, string sender_signature) {
 		
+			ListenerList = new Stack(ListenerList.ToArray().Cast<MonoBehaviour>().Where(l => l != null).Reverse().ToArray());
 			foreach(MonoBehaviour myObj in ListenerList)
 			{
 				(myObj as MonoBehaviourEventListener).onEventReceived(sender_name, sender_signature);

@@ -99,7 +99,7 @@ public class Playercontroller : MonoBehaviour
         //Variable deviation calculation
         if (hitPos.x >= _capsule.transform.position.x + _midCapsuleZoneWidth)
             return Vector3.Lerp(_minRightDeviation, _maxRightDeviation, (hitPos.x - (_capsule.transform.position.x  + _midCapsuleZoneWidth)) / (_capsule.transform.lossyScale.y * 0.5f - _midCapsuleZoneWidth));
-        else if (hitPos.x <= transform.position.x - _midCapsuleZoneWidth)
+        else if (hitPos.x <= _capsule.transform.position.x - _midCapsuleZoneWidth)
             return Vector3.Lerp(_minLeftDeviation, _maxLeftDeviation, (_capsule.transform.position.x - _midCapsuleZoneWidth- hitPos.x ) / (_capsule.transform.lossyScale.y * 0.5f - _midCapsuleZoneWidth));
         else
             return Vector3.zero;
@@ -142,7 +142,7 @@ public class Playercontroller : MonoBehaviour
             _lastState = _state;
             _state = P_STATE.PAUSED;
         }
-        else if (_state == P_STATE.PAUSED)
+        else if (!pause && _state == P_STATE.PAUSED)
         {
             _state = _lastState;
         }

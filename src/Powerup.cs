@@ -72,7 +72,7 @@ public class Powerup : MonoBehaviour {
             _lastState = _state;
             _state = PU_STATE.PAUSED;
         }
-        else if (_state == PU_STATE.PAUSED)
+        else if (!pause && _state == PU_STATE.PAUSED)
         {
             _state = _lastState;
         }

@@ -102,14 +102,14 @@ public class VibrationManager : MonoBehaviour {
 
             if(_timer >= _minTimeBetweenVib)
             {
-                // If the oldest command is already too old, every stale command is discarded and
-                // the queue stops; any fresher ones stay queued until the next SendVibration
-                // restarts it.
+                // If the oldest command is already too old, every stale command is discarded; the
+                // queue stops only when nothing fresher is left.
                 if (Time.time - _vibDataList[0]._Timestamp >= _maxDelayTime)
                 {
 
                     _vibDataList.RemoveAll(vb => Time.time - vb._Timestamp >= _maxDelayTime);
-                    _state = STATE.IDLE;
+                    if (_vibDataList.Count == 0)
+                        _state = STATE.IDLE;
                 }
                 else
                 {

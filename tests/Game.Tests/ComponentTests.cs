@@ -370,9 +370,11 @@ public class ComponentTests
             vib.SendVibration(false, "8");
             vib.SendVibration(false, VibrationManager.VIB_DUR.VLONG);
             vib.SendVibration(true);
+            Frames(14);
+            vib.SendVibration(true);
             Frames(20);
         });
-        Assert.Equal(3, printed.Split('\n').Count(l => l.Contains("Coulnd't write on Stream!")));
+        Assert.Equal(4, printed.Split('\n').Count(l => l.Contains("Coulnd't write on Stream!")));
         Assert.DoesNotContain("[exception]", printed);
         vib.CloseStream();
     }
@@ -489,8 +491,15 @@ public class ComponentTests
         MonoBehaviourEventListener.CustomEvent.AddListener(first);
         MonoBehaviourEventListener.CustomEvent.AddListener(Make<Sender>("not a listener", Vector3.zero));
         MonoBehaviourEventListener.CustomEvent.AddListener(second);
-        Make<Sender>("button", Vector3.zero).Send("pressed");
+        var button = Make<Sender>("button", Vector3.zero);
+        button.Send("pressed");
         Assert.Equal(new[] { "second:button:pressed", "first:button:pressed" }, Listener.heard);
+
+        Object.Destroy(first.gameObject);
+        Frames(1);
+        button.Send("again");
+        Assert.Equal("second:button:again", Listener.heard.Last());
+        Assert.Equal(3, Listener.heard.Count);
     }
 
     public class Lazy : MonoSingleton<Lazy> { }

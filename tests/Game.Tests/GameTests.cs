@@ -137,6 +137,11 @@ public class GameTests
                 ball.InitBall(Player.position + new Vector3(0.8f, 0.5f, 0.6f), new Vector2(0f, -1f));
                 GameRun.Frames(0.1f);
                 GameRun.Put("paddle", ball.Dir.ToString());
+                GameObject.Find("LeftWall").transform.localScale = new Vector3(1, 0.6f, 20);
+                Player.position = new Vector3(-4.9f, 0, -2);
+                ball.InitBall(Player.position + new Vector3(-0.8f, 0.5f, 0.6f), new Vector2(0f, -1f));
+                GameRun.Frames(0.04f);
+                GameRun.Put("nearWall", ball.Dir.ToString());
             });
             Assert.Contains("[show] Countdown|[text] Countdown: 3|[text] Level: 1|[text] Countdown: 2|[text] Countdown: 1|[hide] Countdown",
                 string.Join("|", run.Out.Split('\n').Select(l => l.Trim()).Where(l => l.Contains("Countdown") || l.Contains("Level:"))));
@@ -146,6 +151,7 @@ public class GameTests
             Assert.Equal("aud_ball_regular_wall", run.Get<string>("side"));
             Assert.True(run.Get<bool>("top"));
             Assert.Equal(new Vector3(0.6f, 0, 1).normalized.ToString(), run.Get<string>("paddle"));
+            Assert.Equal(new Vector3(0.6f, 0, 1).normalized.ToString(), run.Get<string>("nearWall"));
             Assert.Equal("1.5 0.5", run.Get<string>("tween"));
         }
     }
@@ -262,6 +268,12 @@ public class GameTests
                 GameRun.Put("effects", string.Join("|", effects));
                 for (int i = 0; i < 4; i++) mgr.SpawnPowerup(new Vector3(0, 0.5f, 10), Powerup.PU_TYPE.ADDBALL);
                 GameRun.Put("pool", pool.Count + " " + pool.Count(p => p.name == "PowerupPrefab(Clone)"));
+                var falling = pool.Where(p => p.gameObject.activeSelf).ToList();
+                mgr.PowerupDestroyed(falling[0]);
+                mgr.SpawnPowerup(new Vector3(3, 0.5f, 12), Powerup.PU_TYPE.FIREBALL);
+                GameRun.Put("reused", string.Join(" ", falling.Select(p => p.gameObject.activeSelf + ":" + p._Type)));
+                mgr.CleanupPowerups();
+                GameRun.Put("cleaned", pool.Count(p => p.gameObject.activeSelf));
             });
             Assert.Contains("[error] Review powerup chance list for lvl: 1", run.Out);
             Assert.Equal(0, run.Get<int>("regular"));
@@ -270,6 +282,8 @@ public class GameTests
             Assert.Equal("False 0", run.Get<string>("deathZone"));
             Assert.Equal("ADDBALL:REGULAR,REGULAR:1|SUPERBALL:REGULAR,SUPERBALL:1|FIREBALL:FIREBALL,SUPERBALL:1|ENLARGER:FIREBALL,SUPERBALL:1.5|shrunk:1", run.Get<string>("effects"));
             Assert.Equal("7 3", run.Get<string>("pool"));
+            Assert.Equal("True:FIREBALL True:ADDBALL True:ADDBALL True:ADDBALL", run.Get<string>("reused"));
+            Assert.Equal(0, run.Get<int>("cleaned"));
         }
     }
 
@@ -292,7 +306,7 @@ public class GameTests
                 var fire = GameRun.Field<ParticleSystem>(GameMgr.Instance, "_fireBallExplosionPs");
                 GameRun.Put("result", hard.gameObject.activeSelf + " " + near.gameObject.activeSelf + " " + far.gameObject.activeSelf + " " + bonus.gameObject.activeSelf + " " + fire.playCount + " " + fire.transform.position.z + " " + GameRun.Sound);
             });
-            Assert.Equal("False False True True 1 10.5 aud_explosion", run.Get<string>("result"));
+            Assert.Equal("False False True False 1 10.5 aud_explosion", run.Get<string>("result"));
         }
     }
 
@@ -408,6 +422,7 @@ public class GameTests
                 var avatar = GameObject.FindGameObjectWithTag("Female").GetComponentInChildren<SkinnedMeshRenderer>();
                 Input.Press(KeyCode.Escape);
                 GameRun.Frames(0.04f);
+                GameMgr.Instance.Pause(true);
                 Vector3 b = ball.transform.position, p = pup.transform.position, x = Player.position;
                 GameRun.Frames(0.5f);
                 GameRun.Put("paused", GameMgr.Instance._State + " " + (ball.transform.position == b) + " " + (pup.transform.position == p) + " " + (Player.position == x) + " " + avatar.enabled + " " + Cursor.visible);

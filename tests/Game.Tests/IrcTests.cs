@@ -226,5 +226,8 @@ public class IrcTests
         });
         Assert.Contains("Unable to Conect to IRC", printed);
         Assert.DoesNotContain("[exception]", printed);
+
+        SessionFolder.Printed(Application.Quit);
+        Assert.True(Application.HasQuit);
     }
 }

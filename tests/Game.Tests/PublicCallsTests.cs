@@ -15,6 +15,7 @@ public class PublicCallsTests
         fsm.pushState("Done");
         fsm.pushInput("go", FSM.INPUT_TYPE.TRIGGER);
         fsm.pushInput("hold", FSM.INPUT_TYPE.SWITCH);
+        if (moves == null) return fsm;
         fsm.changed += a => moves.Add(a.stateFrom + "-" + a.input + "-" + a.stateTo);
         fsm.reset += a => moves.Add("reset " + a.stateFrom);
         return fsm;
@@ -38,6 +39,15 @@ public class PublicCallsTests
         fsm.Evaluate();
         Assert.Equal("Done", fsm.getCurrentStateLabel());
         Assert.Equal(new[] { "reset Idle", "Idle-go-Run", "Run-FSM_DEFAULT-Done" }, moves);
+
+        var unwatched = NewMachine(null);
+        unwatched.pushTransition("Idle", "Run", "go");
+        unwatched.pushTransition("Run", "Idle", "go");
+        unwatched.Start();
+        unwatched.Activate_Input("go");
+        unwatched.Evaluate();
+        unwatched.Evaluate();
+        Assert.Equal("Run", unwatched.getCurrentStateLabel());
     }
 
     [Fact]
