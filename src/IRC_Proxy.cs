@@ -109,6 +109,7 @@ public class IRC_Proxy:Singleton<IRC_Proxy> {
         };
 
         bw.RunWorkerCompleted += (object o, RunWorkerCompletedEventArgs args) => {
+            if (args.Error != null) UnityEngine.Debug.Log(args.Error.Message);
             this.thinking = false;
         };
 

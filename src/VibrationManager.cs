@@ -89,16 +89,18 @@ public class VibrationManager : MonoBehaviour {
     // Start is called before the first frame update
     void Start()
     {
+        // The full gap lets the first command go out on the next Update.
+        _timer = _minTimeBetweenVib;
         Init();
     }
 
     // Update is called once per frame
     void Update()
     {
+        // The timer also runs while idle, so the gap since the last write still holds.
+        _timer += Time.deltaTime;
         if(_state == STATE.RUN)
         {
-
-            _timer += Time.deltaTime;
 
             if(_timer >= _minTimeBetweenVib)
             {
@@ -123,14 +125,11 @@ public class VibrationManager : MonoBehaviour {
                         Debug.LogWarning("Coulnd't write on Stream!");
                     }
                     _vibDataList.RemoveAt(0);
+                    // Restarting the timer enforces the gap before the next command.
+                    _timer = 0;
                     if (_vibDataList.Count == 0)
                     {
                         _state = STATE.IDLE;
-                    }
-                    else
-                    {
-                        // Restarting the timer enforces the gap before the next command.
-                        _timer = 0;
                     }
                 }
 
@@ -205,9 +204,6 @@ public class VibrationManager : MonoBehaviour {
 
         if(_state!=STATE.RUN)
         {
-            // Setting the timer to the full gap lets the first command go out on the next Update
-            // instead of waiting.
-            _timer = _minTimeBetweenVib;
             _state = STATE.RUN;
         }
             
@@ -225,7 +221,6 @@ public class VibrationManager : MonoBehaviour {
 
         if (_state != STATE.RUN)
         {
-            _timer = _minTimeBetweenVib;
             _state = STATE.RUN;
         }
 
