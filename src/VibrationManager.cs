@@ -202,10 +202,7 @@ public class VibrationManager : MonoBehaviour {
         }
         _vibDataList.Add(new VibData(_currentHandMsg,Time.time));
 
-        if(_state!=STATE.RUN)
-        {
-            _state = STATE.RUN;
-        }
+        _state = STATE.RUN;
             
     }
 
@@ -219,10 +216,7 @@ public class VibrationManager : MonoBehaviour {
         // digit.
         _vibDataList.Add(new VibData(_currentHandMsg+duration, Time.time));
 
-        if (_state != STATE.RUN)
-        {
-            _state = STATE.RUN;
-        }
+        _state = STATE.RUN;
 
     }
 
