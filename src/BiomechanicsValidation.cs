@@ -11,7 +11,7 @@ public class BiomechanicsValidation : MonoBehaviour
     private Transform realLeftElbow;
     private Transform realRightElbow;
 
-    private Transform realLefttHand;
+    private Transform realLeftHand;
     private Transform realRightHand;
 
     [HideInInspector]
@@ -30,7 +30,7 @@ public class BiomechanicsValidation : MonoBehaviour
         rightHandLimits = GameObject.Find("RightHandSafeTrackingBox");
 
         realLeftElbow = GameObject.Find("RealLeftElbow").transform;
-        realLefttHand = GameObject.Find("RealLeftHand").transform;
+        realLeftHand = GameObject.Find("RealLeftHand").transform;
 
         realRightElbow = GameObject.Find("RealRightElbow").transform;
         realRightHand = GameObject.Find("RealRightHand").transform;
@@ -46,7 +46,7 @@ public class BiomechanicsValidation : MonoBehaviour
         Bounds rightHand = rightHandLimits.GetComponent<Renderer>().bounds;
 
         Vector3 le = realLeftElbow.position;
-        Vector3 lh = realLefttHand.position;
+        Vector3 lh = realLeftHand.position;
 
         Vector3 re = realRightElbow.position;
         Vector3 rh = realRightHand.position;

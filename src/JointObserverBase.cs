@@ -40,9 +40,9 @@ public abstract class JointObserverBase : MonoBehaviour
     void Update () {
         if (halt) return;
 
-        STATES szar = status;
+        STATES previousStatus = status;
         StateLogic();
-        if (szar != status)
+        if (previousStatus != status)
             Transition();
 	}
     

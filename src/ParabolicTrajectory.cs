@@ -42,8 +42,8 @@ public static class SystemTime
 public class ParabolicTrajectory : MonoBehaviour
 {
     public GameObject splash;
-    private GameObject spalshInstanceIn;
-    private GameObject spalshInstanceOut;
+    private GameObject splashInstanceIn;
+    private GameObject splashInstanceOut;
     public bool collect;
 
     private Vector3 initPos;
@@ -81,10 +81,10 @@ public class ParabolicTrajectory : MonoBehaviour
 
                 float last_y = 0f;
 
-                Destroy(spalshInstanceOut, 0f);
+                Destroy(splashInstanceOut, 0f);
                 yield return null;
-                spalshInstanceOut = Instantiate(splash);
-                spalshInstanceOut.transform.position = Vector3.Scale(this.transform.position, new Vector3(1, 0, 1));
+                splashInstanceOut = Instantiate(splash);
+                splashInstanceOut.transform.position = Vector3.Scale(this.transform.position, new Vector3(1, 0, 1));
 
                 // Scales only the height: between 0.8 and 1.2 times the base arc.
                 float heightMultiplier = 0.8f + Random.value * 0.4f;
@@ -125,11 +125,11 @@ public class ParabolicTrajectory : MonoBehaviour
                     yield return null;
                 }
             }
-            Destroy(spalshInstanceIn, 0f);
+            Destroy(splashInstanceIn, 0f);
             yield return null;
-            spalshInstanceIn = Instantiate(splash);
+            splashInstanceIn = Instantiate(splash);
             // Placed under the landing point at world height zero, matching the take-off splash.
-            spalshInstanceIn.transform.position = Vector3.Scale(this.transform.position, new Vector3(1, 0, 1));
+            splashInstanceIn.transform.position = Vector3.Scale(this.transform.position, new Vector3(1, 0, 1));
         }
     }
 }
