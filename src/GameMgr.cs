@@ -275,11 +275,11 @@ public class GameMgr : MonoBehaviour
         Screen.SetResolution(Singleton<IRC_Proxy>.Instance.gameSettings.ScreenWidth, Singleton<IRC_Proxy>.Instance.gameSettings.ScreenHeight, true);
 
         int time;
-        Singleton<IRC_Proxy>.Instance.GetSessionDurartion(out time);
+        Singleton<IRC_Proxy>.Instance.GetSessionDuration(out time);
 
         if (time > 0)
         {
-            _sessionDuration = (float)time;
+            _sessionDuration = time;
         }
         else
         {
@@ -292,9 +292,9 @@ public class GameMgr : MonoBehaviour
 
         _score = 0;
 
-        if (float.TryParse(Singleton<IRC_Proxy>.Instance.GetCustomProfileParameter("ADC_sld_player"), out float capslySliderVal))
+        if (float.TryParse(Singleton<IRC_Proxy>.Instance.GetCustomProfileParameter("ADC_sld_player"), out float capsuleSliderVal))
         {
-            UIHelper.Instance.SetCapsuleSliderVal(capslySliderVal);
+            UIHelper.Instance.SetCapsuleSliderVal(capsuleSliderVal);
         }
         else
         {
@@ -487,17 +487,17 @@ public class GameMgr : MonoBehaviour
     public void BrickDestroyed(Brick br) {
 
         Brick destroyedBrick = null;
-        int pq1 = -1;
+        int brickIndex = -1;
         float rndPowerup = -1f;
 
-        pq1 = _brickPoolList.FindIndex(b => { return b == br; });
+        brickIndex = _brickPoolList.FindIndex(b => { return b == br; });
 
-        if (pq1 != -1)
+        if (brickIndex != -1)
         {
 
-            destroyedBrick = _brickPoolList[pq1];
+            destroyedBrick = _brickPoolList[brickIndex];
 
-            for (int i = pq1; i < _brickPoolList.Count - 1; i++)
+            for (int i = brickIndex; i < _brickPoolList.Count - 1; i++)
             {
                 _brickPoolList[i] = _brickPoolList[i + 1];
             }

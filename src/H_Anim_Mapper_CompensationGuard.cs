@@ -10,7 +10,7 @@ public class H_Anim_Mapper_CompensationGuard : MonoBehaviour
     void Start()
     {
         H_Anim_GenericController.GenericControllers["compensation_guard"] = 0.0f;
-        Visualizer = GameObject.Find("HeadTrackingOutOfBounds").gameObject as GameObject;
+        Visualizer = GameObject.Find("HeadTrackingOutOfBounds").gameObject;
     }
 
     // Update is called once per frame

@@ -125,7 +125,7 @@ public class IRC_Proxy:Singleton<IRC_Proxy> {
 	/// </param>	
 	public void PushPerformanceEstimator(string key, float value=0.5f) {
 		try{
-            this.pe_InputToIRC.Add(key,Convert.ToSingle(value));
+            this.pe_InputToIRC.Add(key,value);
 			this.IRC_DifficultyComputationConnection.PushPerformanceEstimator(key);
 		}catch(Exception e) {
 			UnityEngine.Debug.Log(e.Message);
@@ -140,7 +140,7 @@ public class IRC_Proxy:Singleton<IRC_Proxy> {
 	/// </param>
 	public void PushDifficultyModulator(string key,float value=0.5f) {
         if (!this.dm_OutputFromIRC.Contains(key)) {
-            this.dm_OutputFromIRC.Add(key, Convert.ToSingle(value));
+            this.dm_OutputFromIRC.Add(key, value);
         }
         try {
             this.IRC_DifficultyComputationConnection.PushDifficultyModulator(key, value);
@@ -389,7 +389,7 @@ public class IRC_Proxy:Singleton<IRC_Proxy> {
             return this.IRCConnectionGeneric.GetCustomProfileParameter(_key);
 	    }
 
-	    public void GetSessionDurartion(out int sessionDuration)  {
+	    public void GetSessionDuration(out int sessionDuration)  {
             Int32.TryParse(IRC_Proxy.Instance.GetCustomProfileParameter("sessionDuration"), out sessionDuration);
 	    }
 

@@ -104,7 +104,7 @@ public struct Matrix {
 
     public static Matrix operator +(Matrix m1, Matrix m2){
         if (m1.cols!=m2.cols || m1.rows!=m2.rows) {
-            throw new Exception("Invalid dimension" + m1.cols + "!=" + m2.rows); ;
+            throw new Exception("Invalid dimension" + m1.cols + "!=" + m2.rows);
         }
         var m = new double[m1.rows, m1.cols];
         for (int i = 0; i < m1.rows; i++) {
