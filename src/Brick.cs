@@ -160,7 +160,7 @@ public class Brick : MonoBehaviour
             _animationIndex = 0;
             _timer = 0;
 
-            GameMgr.Instance.AddScore(1);
+            GameMgr.Instance.AddScore(GameMgr._hardBlockHitScore);
 
             return false;
         }
