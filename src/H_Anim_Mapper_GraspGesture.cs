@@ -14,7 +14,7 @@ public class H_Anim_Mapper_GraspGesture : H_Anim_Mapper
 	private bool r_hand_tracked = false;
 
 	public L_hand_graspEvent L_hand_Grasp;
-	public L_hand_graspEvent R_hand_Grasp;
+	public R_hand_graspEvent R_hand_Grasp;
 
 	private bool l_hand_grasp = false;
 	private bool r_hand_grasp = false;
@@ -30,7 +30,7 @@ public class H_Anim_Mapper_GraspGesture : H_Anim_Mapper
 	void Awake()
 	{
 		L_hand_Grasp = L_hand_Grasp ?? new L_hand_graspEvent();
-		R_hand_Grasp = R_hand_Grasp ?? new L_hand_graspEvent();
+		R_hand_Grasp = R_hand_Grasp ?? new R_hand_graspEvent();
 	}
 
 
